@@ -75,4 +75,226 @@ public class Jobs
         Run(10);
         Assert.True(Ball.transform.position.y > 32);
     }
+
+    [Fact]
+    public void BallClimbsAndTheMeterSavesTheBest()
+    {
+        Launch();
+        Game.Command("tap");
+        var y = Ball.transform.position.y;
+        Ball.transform.position += Vector3.forward;
+        Run(60);
+        Near(y + 60 * 10 * 1.5f / 60, Ball.transform.position.y, 0.3f);
+        Near(1.5f + 62 / 60f / 70, Ball.speed, 0.0001f);
+        Assert.Equal(-6, Ball.transform.position.z);
+        var score = Mathf.Round(Ball.transform.position.y / 2 - 15);
+        Assert.Equal(score + " M", Game.UI.Meter.text);
+        Assert.Equal(score, PlayerPrefs.GetFloat("HighScore"));
+        Assert.Equal((70, FontStyle.Bold), (Game.UI.Meter.fontSize, Game.UI.Meter.fontStyle));
+    }
+
+    [Fact]
+    public void DragSpinsEverySegmentAboutTheUpAxis()
+    {
+        Launch();
+        Run(3);
+        var segments = All<Mechanics>();
+        Assert.All(segments, m => Assert.InRange(m.Blocks.Count(b => b.activeSelf), 1, 15));
+        var block = segments[0].Blocks.First(b => b.activeSelf).transform;
+        var before = block.position;
+        Game.Command("drag 5 10");
+        var after = block.position;
+        Near(before.y, after.y);
+        Near(new Vector3(before.x, 0, before.z).magnitude, new Vector3(after.x, 0, after.z).magnitude);
+        Assert.True(Vector3.Distance(before, after) > 5);
+        Run(1);
+        Assert.NotEqual(after, block.position);
+    }
+
+    [Fact]
+    public void TubeGrowsAheadOfTheBallAndIsClearedBehindIt()
+    {
+        Launch();
+        Run(2);
+        var ys = All<Mechanics>().Select(m => m.transform.position.y).ToList();
+        Assert.Equal(Enumerable.Range(0, 23).Select(i => 60f + 12 * i), ys);
+        Game.Command("tap");
+        RunUntil(() => All<Mechanics>().Count == 24);
+        var y = Ball.transform.position.y;
+        RunUntil(() => All<Mechanics>().Count == 25);
+        Near(y + 12, Ball.transform.position.y, 0.3f);
+        var behind = Place(Block, Vector3.down * 40);
+        var farther = Place(Block, Vector3.down * 70);
+        Run(1);
+        Assert.False(behind.activeInHierarchy);
+        Assert.True(farther.activeInHierarchy);
+    }
+
+    [Fact]
+    public void RangeEdgeRisesOneEvery30SecondsAndStopsAt21()
+    {
+        Launch();
+        Assert.Equal(14, PlayerPrefs.GetInt("rangeEdge"));
+        Run(30 * 60 + 1);
+        Assert.Equal(15, PlayerPrefs.GetInt("rangeEdge"));
+        Run(9 * 30 * 60);
+        Assert.Equal(21, PlayerPrefs.GetInt("rangeEdge"));
+    }
+
+    [Fact]
+    public void BlockEndsTheRun()
+    {
+        Launch();
+        Game.Command("tap");
+        var block = Die();
+        Assert.True(Ball.Sounds[4].isPlaying);
+        Assert.Equal(new[] { false, false, false, true }, Panels.Select(p => p.activeSelf));
+        Assert.False(Ball.meter.activeSelf);
+        Assert.Equal(Mathf.Round(Ball.transform.position.y / 2 - 15) + " M", Ball.DeathMeter.text);
+        Assert.Equal(Ball.red, Ball.whiteUI.GetComponent<Image>().color);
+        Assert.Same(Ball.Parent.transform, block.transform.parent);
+        Assert.NotNull(block.GetComponent<Rigidbody>());
+        Assert.True(Ball.speed < 0.001f);
+        Assert.False(Camera.enabled);
+        var camera = Camera.transform;
+        Assert.Equal(block.transform.position + new Vector3(0, -7, -16), camera.position);
+        Near(0, Vector3.Distance(camera.rotation * Vector3.forward, (block.transform.position - camera.position).normalized));
+        var y = Ball.transform.position.y;
+        Run(6);
+        Assert.False(Ball.whiteUI.activeSelf);
+        Assert.True(Ball.transform.position.y < y);
+    }
+
+    [Fact]
+    public void ContinueComesOnceAfterAnAd()
+    {
+        Launch();
+        Game.Command("tap");
+        Die();
+        var y = Ball.transform.position.y;
+        Run(10);
+        Game.Command("continue");
+        Assert.Contains("ad shown: rewardedVideo", log.ToString());
+        Near(0, Vector3.Distance(new Vector3(0, y, -6), Ball.transform.position), 0.001f);
+        Assert.Equal(new[] { false, true, false, false }, Panels.Select(p => p.activeSelf));
+        Assert.True(Camera.enabled);
+        Assert.Equal(1.5f, Ball.speed);
+        var start = Engine.now;
+        RunUntil(() => BallCollider.enabled);
+        Near(1, (float)(Engine.now - start), 0.02f);
+        Die();
+        Assert.Equal("continue is not shown", Game.Command("continue"));
+    }
+
+    [Fact]
+    public void ClockSlowsTheBallAndAnAdSlowsTime()
+    {
+        Launch();
+        Game.Command("tap");
+        var clock = Place(Ball.Boosts[0], Vector3.up * 0.5f);
+        Run(1);
+        Assert.False(clock.activeInHierarchy);
+        Near(0.5f, Ball.speed);
+        Assert.Equal(120, RunUntil(() => Ball.speed > 1));
+        Near(1.5f, Ball.speed);
+        Place(Ball.AdBlock, Vector3.up * 0.5f);
+        Run(1);
+        Assert.Contains("ad shown: rewardedVideo", log.ToString());
+        Assert.Equal(0.3f, Time.timeScale);
+        Near(0.7f / 0.3f * 60, RunUntil(() => Time.timeScale == 1), 1);
+    }
+
+    [Fact]
+    public void SpeedUpRushesThenStallsAndRestores()
+    {
+        Launch();
+        Game.Command("tap");
+        var speed = Ball.speed;
+        Place(Ball.Boosts[1], Vector3.up * 0.5f);
+        Run(1);
+        Assert.True(Ball.speed < 0.001f);
+        Assert.False(BallCollider.enabled);
+        Assert.Equal((3f, 0f), (Camera.frame, PlayerPrefs.GetFloat("rotSpeed")));
+        Near(18, RunUntil(() => Ball.speed >= 10), 1);
+        Near(120, RunUntil(() => Ball.speed < 1), 1);
+        Assert.Equal(10, PlayerPrefs.GetFloat("rotSpeed"));
+        Near(18, RunUntil(() => Ball.speed > 1), 1);
+        Near(speed, Ball.speed);
+        Assert.Equal(0.9f, Camera.frame);
+        Near(120, RunUntil(() => BallCollider.enabled), 1);
+    }
+
+    [Fact]
+    public void BombBlowsBlocksLooseInSlowMotion()
+    {
+        Launch();
+        Game.Command("tap");
+        Place(Ball.Boosts[2], Vector3.up * 0.5f);
+        Run(1);
+        Assert.True(Ball.whiteUI.activeSelf);
+        Assert.Equal(0.7f, Time.timeScale);
+        Assert.False(BallCollider.enabled);
+        var near = Physics.OverlapSphere(Ball.transform.position, 40);
+        Assert.NotEmpty(near);
+        Assert.All(near, c => Assert.NotNull(c.GetComponent<Rigidbody>()));
+        var start = Engine.now;
+        RunUntil(() => Time.timeScale == 1, 200);
+        Near(1.7f, (float)(Engine.now - start), 0.02f);
+        Assert.False(Ball.whiteUI.activeSelf);
+        Near(120, RunUntil(() => BallCollider.enabled), 1);
+    }
+
+    [Fact]
+    public void HealthShieldTakesTheFirstThingItTouches()
+    {
+        Launch();
+        Game.Command("tap");
+        Place(Ball.plusHealth, Vector3.up * 0.5f);
+        Run(1);
+        Assert.True(Ball.healthSprite.activeSelf);
+        Assert.False(BallCollider.enabled);
+        Assert.DoesNotContain(Engine.routines, r => r.owner == Ball);
+        var first = Place(Block, Vector3.up * 3);
+        var next = Place(Block, Vector3.up * 6);
+        RunUntil(() => !first.activeInHierarchy, 20);
+        Assert.False(first.activeInHierarchy);
+        Assert.True(next.activeInHierarchy);
+        Assert.False(Ball.healthSprite.activeSelf);
+        Assert.True(BallCollider.enabled);
+        Assert.Equal(3, Engine.routines.Count(r => r.owner == Ball));
+    }
+
+    [Fact]
+    public void PickupsAppearAboveTheBallOnTheirClocks()
+    {
+        Launch();
+        Game.Command("tap");
+        foreach (var (tags, seconds, above) in new[] { ("clock speedUp bomb", 16, 30), ("ad", 40, 25), ("health", 70, 35) })
+        {
+            GameObject Spawned() => All<TurnAround>().Select(t => t.gameObject).FirstOrDefault(g => tags.Contains(g.tag));
+            RunUntil(() => Engine.now >= seconds - 0.05, 10000);
+            var cleared = Place(Block, Vector3.up * above);
+            RunUntil(() => Spawned() != null, 10);
+            Near(seconds, (float)Engine.now, 0.02f);
+            Assert.Equal(Ball.transform.position + Vector3.up * above, Spawned().transform.position);
+            Assert.Same(Ball.Center.transform, Spawned().transform.parent);
+            Assert.False(cleared.activeInHierarchy);
+            UnityEngine.Object.Destroy(Spawned());
+        }
+    }
+
+    [Fact]
+    public void CameraFollowsAtMostFrameAStep()
+    {
+        Launch();
+        Game.Command("tap");
+        var camera = Camera.transform;
+        camera.position += Vector3.down * 10;
+        var before = camera.position;
+        Run(1);
+        var target = Ball.transform.position + new Vector3(0, -9, -15);
+        Near(0.9f, Vector3.Distance(before, camera.position));
+        Near(Vector3.Distance(before, target) - 0.9f, Vector3.Distance(camera.position, target));
+        Near(0, Vector3.Distance(camera.rotation * Vector3.forward, (Ball.transform.position - camera.position).normalized));
+    }
 }
