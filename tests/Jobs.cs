@@ -297,4 +297,108 @@ public class Jobs
         Near(Vector3.Distance(before, target) - 0.9f, Vector3.Distance(camera.position, target));
         Near(0, Vector3.Distance(camera.rotation * Vector3.forward, (Ball.transform.position - camera.position).normalized));
     }
+
+    [Fact]
+    public void BestAndMuteAreKeptBetweenLaunches()
+    {
+        var prefs = NewPrefs();
+        Launch(prefs);
+        Game.Command("tap");
+        Run(60);
+        var best = PlayerPrefs.GetFloat("HighScore");
+        Game.Command("mute");
+        Game.Command("quit");
+        Launch(prefs);
+        Assert.Equal(best + "", GameObject.FindGameObjectWithTag("highscore").GetComponent<Text>().text);
+        Assert.Equal("HighScore= " + best, Game.UI.hScoreUI[0].text);
+        Assert.Equal(best * 2 + 28, Engine.objects.Single(g => g.name == "record" && g.activeInHierarchy).transform.position.y);
+        Assert.Same(Game.UI.onOff[1], Game.UI.AudioImage.sprite);
+    }
+
+    [Fact]
+    public void QuitSavesThePreferencesAndEndsTheProgram()
+    {
+        var prefs = NewPrefs();
+        Launch(prefs);
+        Console.SetIn(new StringReader("tap\nquit\nwait 60\n"));
+        Game.Main(new[] { prefs });
+        Assert.Equal(3, log.ToString().Split('\n').Count(l => l.StartsWith("[")));
+        Assert.True(File.Exists(prefs));
+    }
+
+    [Fact]
+    public void PauseFreezesTheBallUntilResume()
+    {
+        Launch();
+        Assert.Equal("pause is not shown", Game.Command("pause"));
+        Game.Command("tap");
+        Game.Command("pause");
+        Assert.Equal(new[] { false, false, true, false }, Panels.Select(p => p.activeSelf));
+        var y = Ball.transform.position.y;
+        Run(30);
+        Assert.Equal(y, Ball.transform.position.y);
+        Game.Command("resume");
+        Assert.Equal(new[] { false, true, false, false }, Panels.Select(p => p.activeSelf));
+        Run(30);
+        Assert.True(Ball.transform.position.y > y + 5);
+    }
+
+    [Fact]
+    public void MuteFlipsEverySoundOnTheNextFrame()
+    {
+        Launch();
+        foreach (var muted in new[] { true, false })
+        {
+            Game.Command("mute");
+            Assert.Equal(muted ? 1 : 0, PlayerPrefs.GetFloat("MuteValue"));
+            Run(1);
+            Assert.Same(Game.UI.onOff[muted ? 1 : 0], Game.UI.AudioImage.sprite);
+            Assert.All(Game.UI.ASources, a => Assert.Equal(muted, a.mute));
+        }
+    }
+
+    [Fact]
+    public void RestartRebuildsTheSceneAndKeepsTheFirstMusic()
+    {
+        Launch();
+        Game.Command("tap");
+        Run(60);
+        var best = PlayerPrefs.GetFloat("HighScore");
+        var music = Game.UI.ASources[0];
+        Game.Command("pause");
+        Game.Command("restart");
+        Assert.True(Panels[0].activeSelf);
+        Assert.Equal(30, Ball.transform.position.y);
+        Assert.Equal("HighScore= " + best, Game.UI.hScoreUI[0].text);
+        Assert.Same(music, Game.UI.ASources[0]);
+        Assert.Same(music.gameObject, All<Music>().Single().gameObject);
+        Game.Command("mute");
+        Run(1);
+        Assert.True(music.mute);
+    }
+
+    [Fact]
+    public void BannerIsLoadedAndShownAtTheBottom()
+    {
+        Launch();
+        Assert.Contains("loaded smart-size banner", log.ToString());
+        Assert.Contains("shown smart-size banner ca-app-pub-0000000000000000/0000000000 at the Bottom", log.ToString());
+    }
+
+    [Fact]
+    public void TubeMaterialGetsARandomColour()
+    {
+        Launch();
+        Assert.NotEqual(new Color(0.5f, 0.5f, 0.5f), All<GameManager>().Single().Renk.color);
+    }
+
+    [Fact]
+    public void PickupsTurnADegreeAFrameAboutTheirPositionAxis()
+    {
+        Launch();
+        var pickup = Place(Ball.Boosts[0], new Vector3(0, 10, 6));
+        Run(90);
+        Assert.Equal(new Vector3(0, 40, 0), pickup.transform.position);
+        Near(0, Vector3.Distance(Vector3.right, pickup.transform.rotation * Vector3.forward));
+    }
 }
