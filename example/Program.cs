@@ -66,7 +66,8 @@ public static class Game
     {
         var panel = UI.UIPanels.FirstOrDefault(p => p.activeSelf)?.name;
         var meter = UI.Meter.gameObject.activeSelf ? UI.Meter.text : Ball.DeathMeter.text;
-        return $"[{panel}] {meter} | {UI.hScoreUI[0].text} | sound {UI.AudioImage.sprite?.name} | ball y {Ball.transform.position.y:F1} speed {Ball.speed:F2}";
+        var side = GameObject.FindGameObjectWithTag("tube").transform.rotation * Vector3.right;
+        return $"[{panel}] {meter} | {UI.hScoreUI[0].text} | sound {UI.AudioImage.sprite?.name} | ball y {Ball.transform.position.y:F1} speed {Ball.speed:F2} | camera y {GameObject.FindGameObjectWithTag("MainCamera").transform.position.y:F1} | tube {MathF.Atan2(side.z, side.x) * 180 / MathF.PI:F0}°";
     }
 
     static GameObject Make(string name, GameObject parent = null, bool active = true)
@@ -141,6 +142,7 @@ public static class Game
 
         // A pipe segment: its forward axis points up; 4 rows of 8 blocks, radius 6 from the axis.
         var segment = Make("segment", prefabs);
+        segment.tag = "tube";
         segment.transform.rotation = Quaternion.Euler(-90, 0, 0);
         var mechanics = segment.AddComponent<Mechanics>();
         mechanics.Blocks = Enumerable.Range(0, 32).Select(i =>
