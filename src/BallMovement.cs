@@ -47,6 +47,10 @@ public class BallMovement : MonoBehaviour
     public Text DeathMeter;
     float meterValue;
     int syc;
+    IEnumerator boostSpawner;
+    IEnumerator healthSpawner;
+    IEnumerator adSpawner;
+    int slowCount;
     public GameObject ContinueButton;
 
     void Awake()
@@ -71,10 +75,10 @@ public class BallMovement : MonoBehaviour
         col = GetComponent<Collider>();
         CameraObject = GameObject.FindGameObjectWithTag("MainCamera");
         cFollow = CameraObject.GetComponent<CameraFolow>();
-        StartCoroutine(CreateNewBoost());
+        StartCoroutine(boostSpawner = CreateNewBoost());
         speedDown = true;
-        StartCoroutine(PlusHealth());
-        StartCoroutine(SpawnAd());
+        StartCoroutine(healthSpawner = PlusHealth());
+        StartCoroutine(adSpawner = SpawnAd());
     }
     void Update()
     {
@@ -108,11 +112,10 @@ public class BallMovement : MonoBehaviour
                 Debug.Log("can gitti");
                 col.enabled = true;
                 healthSprite.SetActive(false);
-                // These restart the spawners that StopAllCoroutines halted when the health pickup
-                // was taken.
-                StartCoroutine(CreateNewBoost());
-                StartCoroutine(PlusHealth());
-                StartCoroutine(SpawnAd());
+                // These restart the spawners that were halted when the health pickup was taken.
+                StartCoroutine(boostSpawner = CreateNewBoost());
+                StartCoroutine(healthSpawner = PlusHealth());
+                StartCoroutine(adSpawner = SpawnAd());
                 healthBool = false;
                 Debug.Log("bir şey yok");
             }
@@ -185,7 +188,7 @@ public class BallMovement : MonoBehaviour
             StartCoroutine(SpeedUp());
             Destroy(collision.gameObject);
             cFollow.frame = 3f;
-            StopCoroutine(CreateNewBoost());
+            StopCoroutine(boostSpawner);
             PlayerPrefs.SetFloat("rotSpeed", 0);
         }
         if (collision.gameObject.tag == "bomb")
@@ -218,8 +221,10 @@ public class BallMovement : MonoBehaviour
             healthSprite.gameObject.SetActive(true);
             col.enabled = false;
             healthBool = true;
-            // This also halts any running SlowTime or SpeedUp, along with the three spawners.
-            StopAllCoroutines();
+            // Only the three spawners are halted; a running SlowTime or StartAction still ends.
+            StopCoroutine(boostSpawner);
+            StopCoroutine(healthSpawner);
+            StopCoroutine(adSpawner);
 
 
         }
@@ -247,18 +252,27 @@ public class BallMovement : MonoBehaviour
             Destroy(cols[i].gameObject);
             i++;
         }
-        StartCoroutine(CreateNewBoost());
+        StartCoroutine(boostSpawner = CreateNewBoost());
     }
 
     /// <summary>
-    /// Holds speed at 0.5 for 2 s, then restores the speed saved in constSpeed.
+    /// Holds speed at 0.5 until 2 s after the last clock, then restores the speed saved in constSpeed
+    /// by the first.
     /// </summary>
     IEnumerator SlowTime()
     {
-        constSpeed = speed;
+        if (slowCount == 0)
+        {
+            constSpeed = speed;
+        }
+        slowCount++;
         speed = .5f;
         yield return new WaitForSeconds(2f);
-        speed = constSpeed;
+        slowCount--;
+        if (slowCount == 0)
+        {
+            speed = constSpeed;
+        }
         Sounds[2].Stop();
     }
     /// <summary>
@@ -281,7 +295,7 @@ public class BallMovement : MonoBehaviour
         cFollow.frame = 0.9f;
         yield return new WaitForSeconds(2f);
         col.enabled = true;
-        StartCoroutine(CreateNewBoost());
+        StartCoroutine(boostSpawner = CreateNewBoost());
     }
     IEnumerator FinishExplose()
     {
@@ -312,7 +326,7 @@ public class BallMovement : MonoBehaviour
             Destroy(cols[i].gameObject);
             i++;
         }
-        StartCoroutine(PlusHealth());
+        StartCoroutine(healthSpawner = PlusHealth());
     }
     void TransformWards(float z)
     {
@@ -335,7 +349,7 @@ public class BallMovement : MonoBehaviour
             Destroy(cols[i].gameObject);
             i++;
         }
-        StartCoroutine(SpawnAd());
+        StartCoroutine(adSpawner = SpawnAd());
     }
     /// <summary>
     /// The game is paused only while a video is shown. If no ad is ready, nothing happens and time

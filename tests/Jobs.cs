@@ -222,6 +222,7 @@ public class Jobs
         Near(speed, Ball.speed);
         Assert.Equal(0.9f, Camera.frame);
         Near(120, RunUntil(() => BallCollider.enabled), 1);
+        Assert.Equal(3, Engine.routines.Count(r => r.owner == Ball));
     }
 
     [Fact]
