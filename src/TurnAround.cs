@@ -12,6 +12,6 @@ public class TurnAround : MonoBehaviour
     void Update()
     {
         // Turns 1 degree per frame, so the spin rate depends on frame rate.
-        transform.RotateAround(transform.position, transform.position, 1f);
+        transform.RotateAround(transform.position, Vector3.up, 1f);
     }
 }

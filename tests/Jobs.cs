@@ -394,7 +394,7 @@ public class Jobs
     }
 
     [Fact]
-    public void PickupsTurnADegreeAFrameAboutTheirPositionAxis()
+    public void PickupsTurnADegreeAFrameAboutTheUpAxis()
     {
         Launch();
         var pickup = Place(Ball.Boosts[0], new Vector3(0, 10, 6));
