@@ -30,7 +30,8 @@ public class PipeSpawner : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Each Spawn raises spawnZ by 12, which lowers this threshold by 12.
+        // The scene sets roadLength to -12, so each Spawn lowers spawnZ by 12 and raises this threshold
+        // by 12.
         if (playerTransform.position.y > (amountOfRoad * roadLength) - spawnZ)
         {
             this.Spawn();
@@ -42,7 +43,7 @@ public class PipeSpawner : MonoBehaviour
     {
         GameObject temp = Instantiate(roadPrefabs[0]);
 
-        // Segments stack downward: the nth segment sits at y = 60 − 12n.
+        // With the scene's roadLength of -12 the segments stack upward: the nth sits at y = 60 + 12n.
         temp.transform.position = Vector3.down * spawnZ + new Vector3(0, 60, 0);
         spawnZ += roadLength;
 
