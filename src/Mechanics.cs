@@ -16,7 +16,6 @@ public class Mechanics : MonoBehaviour
         // rangeEdge is written by PipeSpawner. With a value of 0, Random.Range returns 0, so still
         // one block is enabled.
         rangeEdge = PlayerPrefs.GetInt("rangeEdge");
-        float random = 10f;
         RRange = Random.Range(0, rangeEdge);
         // Enables RRange + 1 random picks from the first 32 blocks. Repeated picks can land on the
         // same block, so fewer may appear.
