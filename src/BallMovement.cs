@@ -243,7 +243,7 @@ public class BallMovement : MonoBehaviour
     {
         yield return new WaitForSeconds(16f);
         Debug.Log("çalıştı");
-        GameObject go = Instantiate(Boosts[Random.Range(0, Boosts.Length)], new Vector3(transform.position.x, transform.position.y + 30, transform.position.z), Quaternion.Euler(0, 0, 0));
+        GameObject go = Instantiate(Boosts[Random.Range(0, Boosts.Length)], new Vector3(transform.position.x, transform.position.y + 30, transform.position.z), Quaternion.identity);
         Collider[] cols = Physics.OverlapSphere(go.transform.position, 3f);
         go.transform.SetParent(Center.transform);
         int i = 0;
@@ -317,7 +317,7 @@ public class BallMovement : MonoBehaviour
     IEnumerator PlusHealth()
     {
         yield return new WaitForSeconds(70);
-        GameObject go = Instantiate(plusHealth, new Vector3(transform.position.x, transform.position.y + 35, transform.position.z), Quaternion.Euler(0, 0, 0));
+        GameObject go = Instantiate(plusHealth, new Vector3(transform.position.x, transform.position.y + 35, transform.position.z), Quaternion.identity);
         Collider[] cols = Physics.OverlapSphere(go.transform.position, 3f);
         go.transform.SetParent(Center.transform);
         int i = 0;
@@ -339,9 +339,8 @@ public class BallMovement : MonoBehaviour
     IEnumerator SpawnAd()
     {
         yield return new WaitForSeconds(40);
-        GameObject go = Instantiate(AdBlock, new Vector3(transform.position.x, transform.position.y + 25, transform.position.z), Quaternion.Euler(0, 0, 0));
+        GameObject go = Instantiate(AdBlock, new Vector3(transform.position.x, transform.position.y + 25, transform.position.z), Quaternion.identity);
         Collider[] cols = Physics.OverlapSphere(go.transform.position, 3f);
-        go.transform.SetParent(Center.transform);
         go.transform.SetParent(Center.transform);
         int i = 0;
         while (i < cols.Length - 1)
