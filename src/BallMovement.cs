@@ -46,7 +46,7 @@ public class BallMovement : MonoBehaviour
     public UIManager UıManager;
     public Text DeathMeter;
     float meterValue;
-    int syc;
+    int continueCount;
     IEnumerator boostSpawner;
     IEnumerator healthSpawner;
     IEnumerator adSpawner;
@@ -61,7 +61,7 @@ public class BallMovement : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        syc = 0;
+        continueCount = 0;
         wardsSpeed = -6f;
         healthBool = false;
         // rotSpeed is shared through PlayerPrefs. It is 20 at start, 0 during a speed-up and 10
@@ -130,7 +130,7 @@ public class BallMovement : MonoBehaviour
         {
             Sounds[4].Play();
             // After one Continue the button is destroyed, so a run allows only one continue.
-            if (syc == 1)
+            if (continueCount == 1)
             {
                 Destroy(ContinueButton.gameObject);
             }
@@ -394,7 +394,7 @@ public class BallMovement : MonoBehaviour
     public void Continue()
     {
 
-        syc++;
+        continueCount++;
         // ShowAd may set timeScale to 0. In that case the 1 s wait in GetCollider starts only
         // after play resumes.
         ShowAd();
