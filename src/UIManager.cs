@@ -66,17 +66,17 @@ public class UIManager : MonoBehaviour
         {
             AudioImage.sprite = onOff[0];
 
-            foreach (var sorB in ASources)
+            foreach (var source in ASources)
             {
-                sorB.mute = false;
+                source.mute = false;
             }
         }else if (PlayerPrefs.GetFloat("MuteValue") == 1)
         {
             AudioImage.sprite = onOff[1];
 
-            foreach (var sorB in ASources)
+            foreach (var source in ASources)
             {
-                sorB.mute = true;
+                source.mute = true;
             }
         }
 
